@@ -1,0 +1,7 @@
+namespace ConfigurationService
+{
+    public interface iConfigurationService
+    {
+        T GetValue<T>(string name, T defaultValue);
+    }
+}

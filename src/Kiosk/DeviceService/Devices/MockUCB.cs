@@ -1,0 +1,10 @@
+namespace DeviceService.Devices
+{
+    public class MockUCB : iUCB
+    {
+        public UCBResponse SubmitCommand(UCBCommand command)
+        {
+            return null;
+        }
+    }
+}

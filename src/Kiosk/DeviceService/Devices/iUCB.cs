@@ -1,0 +1,7 @@
+namespace DeviceService.Devices
+{
+    public interface iUCB
+    {
+        UCBResponse SubmitCommand(UCBCommand command);
+    }
+}
