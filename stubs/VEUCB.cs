@@ -28,7 +28,7 @@ namespace DeviceService.Devices
             set { lock (sync) { credit = value; } }
         }
 
-        public UCBResponse SubmitCommand(UCBCommand command)
+        public virtual UCBResponse SubmitCommand(UCBCommand command)
         {
             lock (sync)
             {

@@ -21,15 +21,13 @@ Wait(() => service.Credit == 2.00M);
 Console.WriteLine($"Revision: {service.Revision}");
 service.Key("1");
 Wait(() => service.Display == "1");
-var sale = service.Sell(1, 1.25M);
-Console.WriteLine($"Sell: {sale.Response}, credit left {sale.Credit}");
+Console.WriteLine($"Sell: {service.Sell(1, 1.25M).Response}");
 service.Escrow();
 Wait(() => service.Credit == 0M);
 board.DoorOpen = true;
 Wait(() => service.DoorOpen);
 board.DoorOpen = false;
 Wait(() => !service.DoorOpen);
-Console.WriteLine($"Credit: {service.Credit}");
 service.Stop();
 
 class Kiosk : iDeviceService, iConfigurationService

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Concurrent;
 using System.Linq;
 using System.Threading;
@@ -13,6 +14,15 @@ namespace UCBMonitorService.Tests
         private readonly VEUCB board = new VEUCB("2.1", "VE-7");
         private readonly ConcurrentQueue<string> events = new ConcurrentQueue<string>();
         private iUCB device;
+
+        private class UnpluggedUCB : VEUCB
+        {
+            public int Polls;
+
+            public UnpluggedUCB() : base(null, null) { }
+
+            public override UCBResponse SubmitCommand(UCBCommand command) => ++Polls > 1 ? throw new TimeoutException() : null;
+        }
 
         public T GetDevice<T>() => (T)device;
 
@@ -43,11 +53,14 @@ namespace UCBMonitorService.Tests
             Assert.True(service.CashMode);
             Seen("display ");
             Assert.Equal("2.1 (VE-7)", service.Revision);
+            var unplugged = new UnpluggedUCB();
+            Start(unplugged);
             service.Stop();
             Thread.Sleep(200);
             board.DoorOpen = true;
             Thread.Sleep(200);
             Assert.DoesNotContain("opened", events);
+            Assert.Equal(2, unplugged.Polls);
         }
 
         [Fact]

@@ -97,6 +97,7 @@ namespace UCBMonitorService
                 catch (Exception ex)
                 {
                     logger.Error(ex, "UCB Monitoring Service - Error when attempting to poll UCB - exiting poller");
+                    break;
                 }
             }
         }
