@@ -51,10 +51,10 @@ namespace UCBMonitorService
 
         public void RunMonitor()
         {
-            var revison = (RevisionResult)ucb.SubmitCommand(new Revision());
-            if (revison != null)
+            var revision = (RevisionResult)ucb.SubmitCommand(new Revision());
+            if (revision != null)
             {
-                Revision = $"{revison?.FirmwareRelease} ({revison?.MachineId})";
+                Revision = $"{revision.FirmwareRelease} ({revision.MachineId})";
             }
             logger.Info($"UCB Connected {Revision} - Starting Poll status");
 
