@@ -86,7 +86,7 @@ namespace UCBMonitorService
                             CreditChanged?.Invoke(this, Credit);
                         }
                     }
-                    UCBResponse display = (UCBResponse)ucb.SubmitCommand(new Key(new object[] { string.Empty }));
+                    UCBResponse display = ucb.SubmitCommand(new Key(new object[] { string.Empty }));
                     if (display != null && Display != display.Response)
                     {
                         Display = display.Response;
@@ -156,7 +156,7 @@ namespace UCBMonitorService
 
         public void Escrow()
         {
-            var escrow = (UCBResponse)ucb.SubmitCommand(new Escrow());
+            ucb.SubmitCommand(new Escrow());
         }
     }
 }
