@@ -113,7 +113,7 @@ namespace UCBMonitorService
                 statusMonitor = new Task(RunMonitor, cts.Token, TaskCreationOptions.LongRunning);
                 statusMonitor.Start();
             }
-            logger.Info($"Starting UCB Service");
+            logger.Info("Starting UCB Service");
         }
 
         public void Stop()
